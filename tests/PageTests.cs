@@ -21,11 +21,6 @@ public class PageTests
         return new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer() }) { BaseAddress = new Uri("http://127.0.0.1:8080/PMS/") };
     }
 
-    static Task<string> Get(HttpClient client, string page)
-    {
-        return client.GetStringAsync(page);
-    }
-
     // Posts the page's form back, as a click does, with the hidden fields of html and the given fields.
     static Task<HttpResponseMessage> PostBack(HttpClient client, string page, string html, params string[] fields)
     {
@@ -53,7 +48,7 @@ public class PageTests
     {
         using (var client = NewClient())
         {
-            string html = await Get(client, Summary + "?UserId=1");
+            string html = await client.GetStringAsync(Summary + "?UserId=1");
             // ABC: bought 10 at 100, sold 4 at 120; OF's price 110 replaces the stale 100.
             Assert.Contains("<td style=\"display:none;\">Growth</td><td>ABC</td><td>6</td><td>100.00</td><td>600.00</td><td>110.00</td><td>660.00</td>"
                 + "<td>80.00 (20.00%)</td><td>60.00 (10.00%)</td><td style=\"display:none;\">140.00 (14.00%)</td>", html);
@@ -69,7 +64,7 @@ public class PageTests
     {
         using (var client = NewClient())
         {
-            string html = await Get(client, Summary + "?UserId=1");
+            string html = await client.GetStringAsync(Summary + "?UserId=1");
             html = await (await PostBack(client, Summary, html, "__EVENTTARGET", "gvDetails", "__EVENTARGUMENT", "Page$2")).Content.ReadAsStringAsync();
             Assert.Contains("<td>MNO</td><td>100</td>", html);
             Assert.DoesNotContain("ABC", html);
@@ -82,7 +77,7 @@ public class PageTests
     {
         using (var client = NewClient())
         {
-            var response = await PostBack(client, Summary, await Get(client, Summary + "?UserId=1"), "imgExcel.x", "1", "imgExcel.y", "1");
+            var response = await PostBack(client, Summary, await client.GetStringAsync(Summary + "?UserId=1"), "imgExcel.x", "1", "imgExcel.y", "1");
             string xls = await response.Content.ReadAsStringAsync();
             Assert.Equal("HoldingsSummary" + DateTime.Now.ToString("ddMMMyyyy") + ".xls", response.Content.Headers.ContentDisposition.FileName);
             foreach (string scrip in new[] { "ABC", "DEF", "GHI", "JKL", "MNO" })
@@ -99,7 +94,7 @@ public class PageTests
     {
         using (var client = NewClient())
         {
-            string html = await Get(client, Summary + "?UserId=1");
+            string html = await client.GetStringAsync(Summary + "?UserId=1");
             Sql("UPDATE OFDB.tbl_ScripMaster SET nLastTradedPrice = @p0 WHERE sSymbol = @p1", 234.5m, "DEF");
             try
             {
@@ -117,7 +112,7 @@ public class PageTests
     public async Task UserWithoutTransactions_ShowsNoDataRows()
     {
         using (var client = NewClient())
-            Assert.DoesNotContain("display:none", await Get(client, Summary + "?UserId=2"));
+            Assert.DoesNotContain("display:none", await client.GetStringAsync(Summary + "?UserId=2"));
     }
 
     [Fact]
@@ -126,7 +121,7 @@ public class PageTests
         string log = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../src/Logs/PMS" + DateTime.Now.ToString("yyyyMMdd") + ".log");
         long before = File.Exists(log) ? new FileInfo(log).Length : 0;
         using (var client = NewClient())
-            Assert.Contains("btnRefresh", await Get(client, Summary + "?UserId=none"));
+            Assert.Contains("btnRefresh", await client.GetStringAsync(Summary + "?UserId=none"));
         Assert.Contains("PMS/frmHoldingSummary.aspx RetriveDetails", File.ReadAllText(log).Substring((int)before));
     }
 
@@ -135,7 +130,7 @@ public class PageTests
     {
         using (var client = NewClient())
         {
-            var response = await PostBack(client, Summary, await Get(client, Summary + "?UserId=2"), "__EVENTTARGET", "lnkAddTrans");
+            var response = await PostBack(client, Summary, await client.GetStringAsync(Summary + "?UserId=2"), "__EVENTTARGET", "lnkAddTrans");
             Assert.EndsWith("/PMS/" + AddTransaction, response.RequestMessage.RequestUri.AbsolutePath);
             try
             {
@@ -158,7 +153,7 @@ public class PageTests
     {
         using (var client = NewClient())
         {
-            string html = await Get(client, AddTransaction + "?UserId=2");
+            string html = await client.GetStringAsync(AddTransaction + "?UserId=2");
             html = await (await PostBack(client, AddTransaction, html,
                 "ddlPortfolio", "3", "txtScrip", scrip, "ddlBuySell", "B", "txtQty", quantity, "txtPrice", "10", "btnSave", "Save")).Content.ReadAsStringAsync();
             Assert.Matches("<span id=\"lblError\">.+</span>", html);
