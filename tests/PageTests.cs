@@ -109,10 +109,15 @@ public class PageTests
     }
 
     [Fact]
-    public async Task UserWithoutTransactions_ShowsNoDataRows()
+    public async Task UserWithoutTransactions_ShowsNoDataRowsAndExportsAnEmptyFile()
     {
         using (var client = NewClient())
-            Assert.DoesNotContain("display:none", await client.GetStringAsync(Summary + "?UserId=2"));
+        {
+            string html = await client.GetStringAsync(Summary + "?UserId=2");
+            Assert.DoesNotContain("display:none", html);
+            var response = await PostBack(client, Summary, html, "imgExcel.x", "1", "imgExcel.y", "1");
+            Assert.StartsWith("<style>", await response.Content.ReadAsStringAsync());
+        }
     }
 
     [Fact]

@@ -126,8 +126,9 @@ public partial class PMS_frmHoldingSummary : FT.PMS.BasePage, IRequiresSessionSt
                 gr.Cells[9].Attributes.Add("class", "dec2");
             }
 
+            // A user with no holdings gets no footer row, and an export with no rows.
             GridViewRow gr1 = gvDetails.FooterRow;
-            for (int i = 3; i <= 9; i++)
+            for (int i = 3; gr1 != null && i <= 9; i++)
             {
                 gr1.Cells[3].Attributes.Add("class", "dec2");
                 gr1.Cells[4].Attributes.Add("class", "dec2");
