@@ -52,7 +52,8 @@ BEGIN
 END //
 
 -- A row per portfolio and scrip of the user. The average price is the bought value over the bought
--- quantity; realised gain is on the sold quantity at that average.
+-- quantity; realised gain is on the sold quantity at that average. nSoldCost and nBuyValue, the bases
+-- of the realised and total return percents, let the page's footer weigh each holding by its base.
 CREATE PROCEDURE stp_PMSGetHoldingSummary(p_UserId INT)
 BEGIN
     SELECT sPortfolioName, sScripName, nQty, nAvgPrice, nTotalCost, nLTP, nCurrentCost,
@@ -60,7 +61,8 @@ BEGIN
            nCurrentCost - nTotalCost nUnRealisedGainValue,
            IF(nTotalCost = 0, 0, (nCurrentCost - nTotalCost) * 100 / nTotalCost) nUnRealisedGainPercent,
            nRealisedGainValue + nCurrentCost - nTotalCost nTotalReturnValue,
-           IF(nBuyValue = 0, 0, (nRealisedGainValue + nCurrentCost - nTotalCost) * 100 / nBuyValue) nTotalReturnPercent
+           IF(nBuyValue = 0, 0, (nRealisedGainValue + nCurrentCost - nTotalCost) * 100 / nBuyValue) nTotalReturnPercent,
+           nSoldCost, nBuyValue
     FROM (SELECT sPortfolioName, sScripName, nQty, nAvgPrice, nBuyValue, nLTP,
                  nQty * nAvgPrice nTotalCost, nQty * nLTP nCurrentCost, nSellQty * nAvgPrice nSoldCost,
                  nSellValue - nSellQty * nAvgPrice nRealisedGainValue

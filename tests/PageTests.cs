@@ -14,7 +14,9 @@ public class PageTests
 {
     const string Summary = "frmHoldingSummary.aspx";
     const string AddTransaction = "frmAddTransaction.aspx";
-    const string Footer = "<td>4100.00</td><td>&nbsp;</td><td>4510.00</td>";
+    // The footer's percents weigh each holding by its base: 410 unrealised on a cost of 4100 is 10%.
+    const string Footer = "<td>4100.00</td><td>&nbsp;</td><td>4510.00</td><td>80.00 <br>(20.00%)</td><td>410.00 <br>(10.00%)</td>"
+        + "<td style=\"display:none;\">490.00 (10.89%)</td>";
 
     static HttpClient NewClient()
     {

@@ -391,16 +391,20 @@ public partial class PMS_frmHoldingSummary : FT.PMS.BasePage, IRequiresSessionSt
 
 
                     double nRealizedValue = Convert.ToDouble(HoldingTable.Compute("Sum([nRealisedGainValue])", "1=1"));
-                    double nRealizedPer = Convert.ToDouble(HoldingTable.Compute("Sum([nRealisedGainPercent])", "1=1"));
+                    // Each footer percent is the summed value over the summed base that the rows'
+                    // percents use, so every holding weighs by its base.
+                    double nSoldCost = Convert.ToDouble(HoldingTable.Compute("Sum([nSoldCost])", "1=1"));
+                    double nRealizedPer = nSoldCost == 0 ? 0 : nRealizedValue * 100 / nSoldCost;
                     e.Row.Cells[7].Text = nRealizedValue.ToString("0.00") + " <br>(" + nRealizedPer.ToString("0.00") + "%)";
 
                     double nUnRealValue = Convert.ToDouble(HoldingTable.Compute("Sum([nUnRealisedGainValue])", "1=1"));
-                    double nUnRealPer = Convert.ToDouble(HoldingTable.Compute("Sum([nUnRealisedGainPercent])", "1=1"));
+                    double nUnRealPer = nTotalCost == 0 ? 0 : nUnRealValue * 100 / nTotalCost;
                     e.Row.Cells[8].Text = nUnRealValue.ToString("0.00") + " <br>(" + nUnRealPer.ToString("0.00") + "%)";
 
 
                     double nTotalValue = Convert.ToDouble(HoldingTable.Compute("Sum([nTotalReturnValue])", "1=1"));
-                    double nTotalPer = Convert.ToDouble(HoldingTable.Compute("Sum([nTotalReturnPercent])", "1=1"));
+                    double nBuyValue = Convert.ToDouble(HoldingTable.Compute("Sum([nBuyValue])", "1=1"));
+                    double nTotalPer = nBuyValue == 0 ? 0 : nTotalValue * 100 / nBuyValue;
                     e.Row.Cells[9].Text = nTotalValue.ToString("0.00") + " (" + nTotalPer.ToString("0.00") + "%)";
                 }
 
