@@ -6,7 +6,7 @@ using MySqlConnector;
 
 namespace System.Data.SqlClient
 {
-    public class SqlBulkCopy
+    public class SqlBulkCopy : IDisposable
     {
         readonly string connectionString;
 
@@ -31,6 +31,11 @@ namespace System.Data.SqlClient
         }
 
         public void Close()
+        {
+        }
+
+        // WriteToServer opens and closes its own connection, so there is nothing left to release.
+        public void Dispose()
         {
         }
     }

@@ -226,15 +226,17 @@ public partial class PMS_frmHoldingSummary : FT.PMS.BasePage, IRequiresSessionSt
             // An empty price result writes nothing to the dump table.
             if (dtTransDetails.Rows.Count > 0)
             {
-                SqlBulkCopy bulkcopy = new SqlBulkCopy(objUser.UserInfo.PMSConString);
-                bulkcopy.DestinationTableName = strTableName;
-                bulkcopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping("nMarketSegmentId", "nMarketSegmentId"));
-                bulkcopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping("nToken", "nToken"));
-                // The source column nLastTradedPrice is loaded into the column nLTP. The other two
-                // columns keep their names.
-                bulkcopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping("nLastTradedPrice", "nLTP"));
-                bulkcopy.WriteToServer(dtTransDetails);
-                bulkcopy.Close();
+                using (SqlBulkCopy bulkcopy = new SqlBulkCopy(objUser.UserInfo.PMSConString))
+                {
+                    bulkcopy.DestinationTableName = strTableName;
+                    bulkcopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping("nMarketSegmentId", "nMarketSegmentId"));
+                    bulkcopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping("nToken", "nToken"));
+                    // The source column nLastTradedPrice is loaded into the column nLTP. The other two
+                    // columns keep their names.
+                    bulkcopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping("nLastTradedPrice", "nLTP"));
+                    bulkcopy.WriteToServer(dtTransDetails);
+                    bulkcopy.Close();
+                }
             }
 
         }
