@@ -41,19 +41,6 @@ public partial class PMS_frmHoldingSummary : FT.PMS.BasePage, IRequiresSessionSt
     bool bExcel;
     
     #endregion
-    #region Properties
-    protected new System.Web.Profile.DefaultProfile Profile
-    {
-        get { return (System.Web.Profile.DefaultProfile)base.Context.Profile; }
-    }
-    protected new ASP.global_asax ApplicationInstance
-    {
-        get
-        {
-            return ((ASP.global_asax)(base.Context.ApplicationInstance));
-        }
-    }
-    #endregion
     #region PageEvents
     protected void Page_Load(object sender, EventArgs e)
     {
