@@ -24,8 +24,7 @@ public partial class PMS_frmHoldingSummary : FT.PMS.BasePage, IRequiresSessionSt
 {
     #region PageMembers
     /// <summary>
-    /// These column positions match the cell indexes used by number in the export and row binding
-    /// code.
+    /// The positions of the grid's columns, used by the export and the row binding.
     /// </summary>
     public const int nPortfolioColIndex = 0;
     public const int nScripColIndex = 1;
@@ -35,8 +34,8 @@ public partial class PMS_frmHoldingSummary : FT.PMS.BasePage, IRequiresSessionSt
     public const int nMktPriceColIndex = 5;
     public const int nCurrValueColIndex = 6;
     public const int nRealisedValueColIndex = 7;
-    public const int nUnRealisedValueeColIndex = 8;
-    public const int nTotlReturnColIndex = 9;
+    public const int nUnRealisedValueColIndex = 8;
+    public const int nTotalReturnColIndex = 9;
     DataSet dsHoldingDetails;
     bool bExcel;
     
@@ -128,16 +127,16 @@ public partial class PMS_frmHoldingSummary : FT.PMS.BasePage, IRequiresSessionSt
 
             // The portfolio column and the total return column are hidden only for the export.
             // Both are shown again after rendering.
-            gvDetails.Columns[0].Visible = false;
-            gvDetails.Columns[9].Visible = false;
+            gvDetails.Columns[nPortfolioColIndex].Visible = false;
+            gvDetails.Columns[nTotalReturnColIndex].Visible = false;
             gvDetails.RenderControl(htextw);
             gvDetails.ShowFooter = false;
             stw.WriteLine("<br/><br/><br/>");
             Response.Write(style);
             Response.Write(stw.ToString());
             gvDetails.AllowPaging = true;
-            gvDetails.Columns[0].Visible = true;
-            gvDetails.Columns[9].Visible = true;
+            gvDetails.Columns[nPortfolioColIndex].Visible = true;
+            gvDetails.Columns[nTotalReturnColIndex].Visible = true;
             bExcel = false;
             Response.End();
         }
@@ -344,26 +343,26 @@ public partial class PMS_frmHoldingSummary : FT.PMS.BasePage, IRequiresSessionSt
             {
                 // Columns 0 and 9 are hidden with CSS, so their cells are still rendered and can
                 // be read from the row.
-                e.Row.Cells[0].Style.Add("display", "none");
-                e.Row.Cells[9].Style.Add("display", "none");
+                e.Row.Cells[nPortfolioColIndex].Style.Add("display", "none");
+                e.Row.Cells[nTotalReturnColIndex].Style.Add("display", "none");
 
             }
             else if (e.Row.RowType == DataControlRowType.DataRow)
             {
                 DataRowView drv = (DataRowView)e.Row.DataItem;
-                e.Row.Cells[0].Style.Add("display", "none");
-                e.Row.Cells[9].Style.Add("display", "none");
+                e.Row.Cells[nPortfolioColIndex].Style.Add("display", "none");
+                e.Row.Cells[nTotalReturnColIndex].Style.Add("display", "none");
 
                 // Each gain cell holds a value and a percent. A value of 150.5 and a percent of
                 // 3.2 are shown as "150.50 (3.20%)".
-                e.Row.Cells[7].Text = Convert.ToDouble(drv["nRealisedGainValue"]).ToString("0.00") + " (" + Convert.ToDouble(drv["nRealisedGainPercent"]).ToString("0.00") + "%)";
-                e.Row.Cells[8].Text = Convert.ToDouble(drv["nUnRealisedGainValue"]).ToString("0.00") + " (" + Convert.ToDouble(drv["nUnRealisedGainPercent"]).ToString("0.00") + "%)";
-                e.Row.Cells[9].Text = Convert.ToDouble(drv["nTotalReturnValue"]).ToString("0.00") + " (" + Convert.ToDouble(drv["nTotalReturnPercent"]).ToString("0.00") + "%)";
+                e.Row.Cells[nRealisedValueColIndex].Text = Convert.ToDouble(drv["nRealisedGainValue"]).ToString("0.00") + " (" + Convert.ToDouble(drv["nRealisedGainPercent"]).ToString("0.00") + "%)";
+                e.Row.Cells[nUnRealisedValueColIndex].Text = Convert.ToDouble(drv["nUnRealisedGainValue"]).ToString("0.00") + " (" + Convert.ToDouble(drv["nUnRealisedGainPercent"]).ToString("0.00") + "%)";
+                e.Row.Cells[nTotalReturnColIndex].Text = Convert.ToDouble(drv["nTotalReturnValue"]).ToString("0.00") + " (" + Convert.ToDouble(drv["nTotalReturnPercent"]).ToString("0.00") + "%)";
             }
             else if (e.Row.RowType == DataControlRowType.Footer)
             {
-                e.Row.Cells[0].Style.Add("display", "none");
-                e.Row.Cells[9].Style.Add("display", "none");
+                e.Row.Cells[nPortfolioColIndex].Style.Add("display", "none");
+                e.Row.Cells[nTotalReturnColIndex].Style.Add("display", "none");
 
                 // dsHoldingDetails is set only when GetHoldingSummary ran in this request.
                 // Otherwise the footer keeps its default text.
@@ -373,10 +372,10 @@ public partial class PMS_frmHoldingSummary : FT.PMS.BasePage, IRequiresSessionSt
                     // The filter "1=1" takes every row of the table, so the footer totals cover
                     // all holdings, not only the visible page.
                     double nTotalCost = Convert.ToDouble(HoldingTable.Compute("Sum([nTotalCost])", "1=1"));
-                    e.Row.Cells[4].Text = nTotalCost.ToString("0.00");
+                    e.Row.Cells[nCostColIndex].Text = nTotalCost.ToString("0.00");
 
                     double nCurValue = Convert.ToDouble(HoldingTable.Compute("Sum([nCurrentCost])", "1=1"));
-                    e.Row.Cells[6].Text = nCurValue.ToString("0.00");
+                    e.Row.Cells[nCurrValueColIndex].Text = nCurValue.ToString("0.00");
 
 
                     double nRealizedValue = Convert.ToDouble(HoldingTable.Compute("Sum([nRealisedGainValue])", "1=1"));
@@ -384,17 +383,17 @@ public partial class PMS_frmHoldingSummary : FT.PMS.BasePage, IRequiresSessionSt
                     // percents use, so every holding weighs by its base.
                     double nSoldCost = Convert.ToDouble(HoldingTable.Compute("Sum([nSoldCost])", "1=1"));
                     double nRealizedPer = nSoldCost == 0 ? 0 : nRealizedValue * 100 / nSoldCost;
-                    e.Row.Cells[7].Text = nRealizedValue.ToString("0.00") + " <br>(" + nRealizedPer.ToString("0.00") + "%)";
+                    e.Row.Cells[nRealisedValueColIndex].Text = nRealizedValue.ToString("0.00") + " <br>(" + nRealizedPer.ToString("0.00") + "%)";
 
                     double nUnRealValue = Convert.ToDouble(HoldingTable.Compute("Sum([nUnRealisedGainValue])", "1=1"));
                     double nUnRealPer = nTotalCost == 0 ? 0 : nUnRealValue * 100 / nTotalCost;
-                    e.Row.Cells[8].Text = nUnRealValue.ToString("0.00") + " <br>(" + nUnRealPer.ToString("0.00") + "%)";
+                    e.Row.Cells[nUnRealisedValueColIndex].Text = nUnRealValue.ToString("0.00") + " <br>(" + nUnRealPer.ToString("0.00") + "%)";
 
 
                     double nTotalValue = Convert.ToDouble(HoldingTable.Compute("Sum([nTotalReturnValue])", "1=1"));
                     double nBuyValue = Convert.ToDouble(HoldingTable.Compute("Sum([nBuyValue])", "1=1"));
                     double nTotalPer = nBuyValue == 0 ? 0 : nTotalValue * 100 / nBuyValue;
-                    e.Row.Cells[9].Text = nTotalValue.ToString("0.00") + " (" + nTotalPer.ToString("0.00") + "%)";
+                    e.Row.Cells[nTotalReturnColIndex].Text = nTotalValue.ToString("0.00") + " (" + nTotalPer.ToString("0.00") + "%)";
                 }
 
             }
