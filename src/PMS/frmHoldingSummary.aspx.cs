@@ -166,13 +166,11 @@ public partial class PMS_frmHoldingSummary : FT.PMS.BasePage, IRequiresSessionSt
         {
             User objUser = SessionManager.GetLoggedinUser;
             FillPortfolioDetails(objUser);
-            DataSet dsScrips = new DataSet();
 
             // Scrip prices come from the OF database, while all writes and summaries use the PMS
             // database.
             Database objOFDB = DatabaseFactory.CreateDatabase(objUser.UserInfo.OFConString);
 
-            Database objPMSDB = DatabaseFactory.CreateDatabase(objUser.UserInfo.PMSConString);
             // Prices are refreshed in this order: scrip list from the session, XML, latest traded
             // prices, bulk copy into the dump table, then the update procedure. The holding
             // summary is read only after these steps, so it uses the refreshed prices.
@@ -208,7 +206,6 @@ public partial class PMS_frmHoldingSummary : FT.PMS.BasePage, IRequiresSessionSt
     {
         try
         {
-            Database PMSdb = DatabaseFactory.CreateDatabase(objUser.UserInfo.PMSConString);
             // An empty price result writes nothing to the dump table.
             if (dtTransDetails.Rows.Count > 0)
             {
