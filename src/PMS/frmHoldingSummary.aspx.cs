@@ -231,14 +231,14 @@ public partial class PMS_frmHoldingSummary : FT.PMS.BasePage, IRequiresSessionSt
 
     private void FillPortfolioDetails(User objUser)
     {
-        DataSet dsUnRealized = new DataSet();
+        DataSet dsPortfolioDetails = new DataSet();
         try
         {
             Database objPMSDB = DatabaseFactory.CreateDatabase(objUser.UserInfo.PMSConString);
-            dsUnRealized = objPMSDB.ExecuteDataSet("stp_PMSGetPortfolioDetails", new object[] { objUser.UserUniqueId });
+            dsPortfolioDetails = objPMSDB.ExecuteDataSet("stp_PMSGetPortfolioDetails", new object[] { objUser.UserUniqueId });
             // RetriveDetails reads the portfolio result back from the session, so this must run
             // first.
-            Session.Add("PortfolioDetails", dsUnRealized);
+            Session.Add("PortfolioDetails", dsPortfolioDetails);
         }
         catch (Exception ex)
         {
